@@ -1,0 +1,13 @@
+namespace DorviVel.ApiKeys
+{
+    /// <summary>
+    /// The map API key values are placeholders and must be replaced with real keys before the maps
+    /// will load.
+    /// </summary>
+    public static class Variables
+    {
+        public const string GOOGLE_MAPS_ANDROID_API_KEY = "YOUR_GOOGLE_MAPS_ANDROID_API_KEY";
+        public const string GOOGLE_MAPS_IOS_API_KEY = "YOUR_GOOGLE_MAPS_IOS_API_KEY";
+        public const string BING_MAPS_UWP_API_KEY = "your_bing_maps_apikey";
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using DorviVel.AuthApi;
+using DorviVel.Model;
+
+namespace DorviVel.CommonServices
+{
+    public class AssetServices
+    {
+        /// <summary>
+        /// Shared statics: every instance and caller sees the last credentials and clients set by
+        /// GetAssets.
+        /// </summary>
+        public static string vPass;
+
+
+        public static string vUser;
+        public static List<Client> VclientList;
+        public static string[] vPassUser = new string[2];
+
+        public AssetServices()
+        {
+            // Reads whatever GetAssets last stored; before any call both entries are null.
+            string[] vCrederntial = GetUserPassword();
+            vPass = vCrederntial[0];
+            vUser = vCrederntial[1];
+        }
+
+        public static List<Client> GetClientList()
+        {
+            return VclientList;
+        }
+
+        public static List<Asset> GetAssets(string vEmail, string vPassword)
+        {
+            // When both values are empty, the credentials from the last stored login are reused.
+            if (vEmail == "" && vPassword == "")
+            {
+                vEmail = vUser;
+                vPassword = vPass;
+            }
+
+            var result = MonitorServices.GetAssetDetails(vEmail, vPassword);
+            var source = JsonConvert.DeserializeObject<RootObject>(result);
+            var list = source.assets;
+            var vCompanyList = source.clients;
+            // Replaces the shared client list on every call, so GetClientList returns the clients
+            // of the most recent load.
+            VclientList = vCompanyList;
+
+            // Stores the password at index 0 and the user at index 1, the order the constructor
+            // reads them back in.
+            vPassUser[0] = vPassword;
+            vPassUser[1] = vEmail;
+            return list;
+        }
+
+        public static string[] GetUserPassword()
+        {
+            return vPassUser;
+        }
+    }
+}
