@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DorviVel.Views
 {
-    public class LogOutPage : ContentPage
+    public partial class LogOutPage : ContentPage
     {
           string imageBase64;
          ImageSource image;
@@ -108,10 +108,6 @@ namespace DorviVel.Views
               mobileBtnColor, mobileLnkColor, mobileBarBackgroundColor, mobileBarTextcolor))
             { BarBackgroundColor = Color.FromHex(mobileBarBackgroundColor), BarTextColor = Color.FromHex(mobileBarTextcolor) });
 
-        }
-        void InitializeComponent()
-        {
-            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(LogOutPage));
         }
     }
 }

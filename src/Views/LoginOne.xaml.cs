@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Acr.UserDialogs;
 using System.IO;
-using PCLStorage;
 
 namespace DorviVel.Views
 {

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using FAB.Forms;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;

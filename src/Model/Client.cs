@@ -1,0 +1,7 @@
+namespace DorviVel.Model
+{
+    // A client company of the account, as listed beside its assets
+    public class Client
+    {
+    }
+}

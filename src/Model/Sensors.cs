@@ -1,0 +1,7 @@
+namespace DorviVel.Model
+{
+    // The sensor readings of an asset
+    public class Sensors
+    {
+    }
+}
