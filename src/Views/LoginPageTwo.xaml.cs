@@ -107,7 +107,7 @@ namespace DorviVel.Views
                 string sPassEmail = LoginEmail + "," + LoginPassword;
                 AssetServices.vPassUser = (LoginPassword + "," + LoginEmail).Split(Convert.ToChar(","));
                 string vFileContents = stringImage + "," + sPassEmail + "," + _mobileBgColor + "," + _mobileFontColor + "," + _mobileBtnColor
-                    + "," + _mobileBtnColor + "," + _mobileBarBackgroundColor + "," + _mobileBarTextColor + "," + StringId;
+                    + "," + _mobileLinkButtonColor + "," + _mobileBarBackgroundColor + "," + _mobileBarTextColor + "," + StringId;
                 await vCreateFile.CreateFile(vFileContents);
 
 

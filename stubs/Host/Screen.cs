@@ -106,7 +106,7 @@ namespace Host
                     return null;
                 case "menu":
                     var menuList = Menu == null ? null : ((Page)Menu.Master).LogicalChildrenOf().OfType<ListView>().First();
-                    var choice = menuList?.ItemsSource?.Cast<object>().FirstOrDefault(i => string.Equals(Text(i, menuList), argument, StringComparison.OrdinalIgnoreCase));
+                    var choice = menuList?.ItemsSource?.Cast<object>().FirstOrDefault(i => Text(i, menuList).StartsWith(argument, StringComparison.OrdinalIgnoreCase));
                     if (choice == null) return "no such menu item";
                     menuList.SelectedItem = choice;
                     return null;

@@ -10,17 +10,26 @@ using Xunit;
 
 namespace DorviVel.Tests
 {
-    // Starts the app on the phone stand-in with its own profile folder, and watches what the
-    // phone prints: toasts, loading dialogs and alerts.
+    // Starts the tracking server replacement on a free loopback port and the app on the phone
+    // stand-in with its own profile folder, and watches what the phone prints: toasts, loading
+    // dialogs and alerts.
     public static class TestPhone
     {
         private static readonly StringWriter Output = new StringWriter();
         public static readonly Phone Phone = Phone.Start();
+        public static readonly TrackingServer.Server Server = TrackingServer.Server.Start(0);
 
         static TestPhone()
         {
+            Environment.SetEnvironmentVariable("DORVIVEL_SERVER_URL", Server.Url);
             Console.SetOut(TextWriter.Synchronized(Output));
         }
+
+        public const string Logo = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+
+        // The profile the app saves for the account with three assets, at the given stage
+        public static string FleetProfile(string stage) =>
+            $"{Logo},fleet@example.com,fleet123,#000E14,#ffffff,#8BA643,#00004C,#3d3d3d,#f0f0f0,{stage}";
 
         public static string Printed
         {
