@@ -8,6 +8,7 @@ using DorviVel.CommonServices;
 using DorviVel.Helpers;
 using Acr.UserDialogs;
 using DorviVel.SignarlRServices;
+using DorviVel.AuthApi;
 
 namespace DorviVel.Views
 {
@@ -16,7 +17,7 @@ namespace DorviVel.Views
     /// </summary>
     public partial class AssetsViewPage : ContentPage
     {
-        public static SignarlRAssetClient SignalRAssetClient = new SignarlRAssetClient("http://203.0.113.10:8080/signalr");
+        public static SignarlRAssetClient SignalRAssetClient = new SignarlRAssetClient(MonitorServices.ServerUrl + "/signalr");
 
        
 
@@ -81,7 +82,7 @@ namespace DorviVel.Views
 
             Device.StartTimer(TimeSpan.FromSeconds(10), () =>
             {
-                if (SignalRAssetClient.IsConnectedOrConnecting)
+                if (!SignalRAssetClient.IsConnectedOrConnecting)
                 {
                     SignalRAssetClient.Start();
                 }

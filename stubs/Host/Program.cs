@@ -1,11 +1,29 @@
 // The start program: stands in for the phone that runs DorviVel. It installs the platform
 // stand-in, starts the app, prints each page that comes on screen, and reads commands from the
-// console in place of touch.
+// console in place of touch. With the arguments "track NAME=VALUE ...", it stands in for a
+// tracker instead: it sends one clsCommon update through the app's own hub client.
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Threading;
 using DorviVel;
+using DorviVel.AuthApi;
+using DorviVel.Model;
+using DorviVel.SignarlRServices;
 using Host;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
+
+if (args.FirstOrDefault() == "track")
+{
+    var update = new JObject { ["dGPSDateTime"] = DateTime.UtcNow.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture) };
+    foreach (var pair in args.Skip(1).Select(a => a.Split('=', 2))) update[pair[0]] = pair[1];
+    var tracker = await SignarlRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr");
+    tracker.NotifyCurrentAssetsToAllClients(update.ToObject<clsCommon>());
+    await System.Threading.Tasks.Task.Delay(1000);
+    Console.WriteLine($"sent {update.ToString(Newtonsoft.Json.Formatting.None)}");
+    return;
+}
 
 var phone = Phone.Start();
 Screen screen = null;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -25,6 +26,9 @@ namespace TrackingServer
                 var form = await request.ReadFormAsync();
                 return Json(server.Assets(form["email"], form["password"]));
             });
+            var hub = new Hub(server);
+            // The app builds its hub connection on <server>/signalr, and the client adds its default "/signalr"
+            app.Map("/signalr/signalr/{action}", (HttpContext context, string action) => hub.Handle(context, action));
             app.StartAsync().GetAwaiter().GetResult();
             server.App = app;
             server.Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
@@ -58,5 +62,29 @@ namespace TrackingServer
                 return new JsonObject { ["assets"] = account["assets"].DeepClone(), ["clients"] = account["clients"].DeepClone() };
             }
         }
+
+        // Keeps a hub update (a clsCommon) as its device's latest position, when its time is in
+        // the server's own format.
+        public void KeepPosition(JsonObject update)
+        {
+            if (!DateTime.TryParseExact((string)update["dGPSDateTime"], "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out _)) return;
+            lock (_accounts)
+            {
+                var asset = _accounts.SelectMany(a => a["assets"].AsArray()).FirstOrDefault(a => (string)a["vpkDeviceID"] == (string)update["Deviceid"]);
+                if (asset == null) return;
+                asset["vLatitude"] = update["Latitude"]?.ToString();
+                asset["vLongitude"] = update["Longitude"]?.ToString();
+                asset["vVehicleSpeed"] = Number(update["VehicleSpeed"]);
+                asset["vHeading"] = Number(update["Heading"]);
+                asset["vOdometer"] = Number(update["Odometer"]);
+                asset["nAltitude"] = update["nAltitude"]?.ToString();
+                asset["bIsIgnitionOn"] = (bool?)update["bIsIgnitionOn"] == true ? "True" : "False";
+                asset["vTextMessage"] = update["TextMessage"]?.ToString();
+                asset["vEventName"] = update["EventName"]?.ToString();
+                asset["dGPSDateTime"] = update["dGPSDateTime"]?.ToString();
+            }
+        }
+
+        private static string Number(JsonNode value) => value?.GetValue<double>().ToString(CultureInfo.InvariantCulture);
     }
 }

@@ -17,7 +17,7 @@ namespace DorviVel.Tests
     {
         private static readonly StringWriter Output = new StringWriter();
         public static readonly Phone Phone = Phone.Start();
-        public static readonly TrackingServer.Server Server = TrackingServer.Server.Start(0);
+        public static TrackingServer.Server Server = TrackingServer.Server.Start(0);
 
         static TestPhone()
         {
