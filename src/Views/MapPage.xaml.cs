@@ -162,6 +162,7 @@ namespace DorviVel.Views
             //populate Asset Information from asset veiw one click caller
             OnMappAccessCall();
             FromSingleFirstAsset();
+            WorkOnPosition();
             MvPmap.HasZoomEnabled = false;
             MvPmap.IsShowingUser = true;
             MvPmap.MyLocationButtonClicked += MvPmap_MyLocationButtonClicked;

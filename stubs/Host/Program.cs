@@ -28,6 +28,7 @@ if (args.FirstOrDefault() == "track")
 var phone = Phone.Start();
 Screen screen = null;
 Page shown = null;
+var prints = 0;
 phone.Run(() =>
 {
     screen = new Screen(new App());
@@ -39,6 +40,7 @@ void Print(bool onlyWhenChanged)
 {
     if (onlyWhenChanged && screen.Visible == shown) return;
     shown = screen.Visible;
+    prints++;
     Console.Write(screen.Describe());
 }
 
@@ -54,8 +56,9 @@ while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         Thread.Sleep(TimeSpan.FromSeconds(double.TryParse(line.Substring(4), out var seconds) ? seconds : 1));
         continue;
     }
+    var printed = prints;
     var answer = phone.Run(() => screen.Do(line));
-    if (answer != null) Console.Write(answer.EndsWith("\n") ? answer : answer + "\n");
+    if (answer != null) Console.WriteLine(answer);
     Thread.Sleep(300);
-    phone.Run(() => Print(false));
+    phone.Run(() => Print(printed != prints));
 }

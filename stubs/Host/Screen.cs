@@ -19,7 +19,21 @@ namespace Host
 
         private readonly Application _app;
 
-        public Screen(Application app) => _app = app;
+        public Screen(Application app)
+        {
+            _app = app;
+            // As renderers do, mark each page and view shown as on the platform, so that alerts
+            // asked for before a page came on screen are shown once it does.
+            Render(app.MainPage);
+            app.DescendantAdded += (sender, e) => Render(e.Element);
+            app.ModalPushed += (sender, e) => Render(e.Modal);
+        }
+
+        private static void Render(Element element)
+        {
+            foreach (var visual in new[] { element }.Concat(element.Descendants()).OfType<VisualElement>())
+                visual.IsPlatformEnabled = true;
+        }
 
         // The page a person sees: the top modal page, through navigation and master-detail pages.
         public Page Visible

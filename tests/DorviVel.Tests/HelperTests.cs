@@ -1,4 +1,5 @@
 using System;
+using DorviVel.CommonServices;
 using DorviVel.Helpers;
 using DorviVel.Helpers.DistanceCalculation;
 using Xunit;
@@ -38,6 +39,40 @@ namespace DorviVel.Tests
             Assert.InRange(GeoCodeCalc.CalcDistance(51.5074, -0.1278, 48.8566, 2.3522, GeoCodeCalcMeasurement.Kilometers), 343, 344.5);
             Assert.InRange(GeoCodeCalc.CalcDistance(51.5074, -0.1278, 48.8566, 2.3522, GeoCodeCalcMeasurement.Miles), 213, 214);
             Assert.Equal(0, GeoCodeCalc.CalcDistance(10, 20, 10, 20, GeoCodeCalcMeasurement.Miles));
+        }
+    
+        [Theory]
+        [InlineData("False", "12.5", "mobileAppArrowGreen")]
+        [InlineData("True", "0.9", "mobileAppArrowOrange")]
+        [InlineData("", "0", "mobileAppArrowgray")]
+        [InlineData("True", "fast", "")]
+        public void IconFollowsMovementThenIgnition(string ignition, string speed, string icon)
+        {
+            Assert.Equal(icon, MonitorAssetsClass.GetImageIcon(ignition, speed));
+        }
+
+        [Fact]
+        public void ConversionsKeepOtherUnitsAndEmptyAltitude()
+        {
+            Assert.Equal("62 mph", MonitorAssetsClass.ConvertSpeedToMilesPerHour("mph", "100"));
+            Assert.Equal("100 Kmh", MonitorAssetsClass.ConvertSpeedToMilesPerHour("knots", "99.6"));
+            Assert.Equal("12.5 km", MonitorAssetsClass.ConvertDistanceToMiles("km", "12.5"));
+            Assert.Equal("", MonitorAssetsClass.ConvertMetresToFeet("miles", ""));
+        }
+
+        [Fact]
+        public void DateSpanCountsCalendarStepsInEitherOrder()
+        {
+            var span = DateTimeSpan.CompareDates(new DateTime(2026, 3, 31, 10, 0, 0), new DateTime(2026, 1, 31, 8, 30, 0));
+            Assert.Equal((0, 2, 0, 1, 30), (span.Years, span.Months, span.Days, span.Hours, span.Minutes));
+        }
+
+        [Fact]
+        public void DatesParseDayFirstUnlessAMeridiemIsGiven()
+        {
+            Assert.Equal(new DateTime(2026, 4, 3, 10, 0, 0), DateHelper.ParseDate("03/04/2026 10:00:00"));
+            Assert.Equal(new DateTime(2026, 3, 4, 10, 0, 0), DateHelper.ParseDate("03/04/2026 10:00:00 AM"));
+            Assert.Throws<FormatException>(() => DateHelper.ParseDate("2026-04-03"));
         }
     }
 }
