@@ -6,6 +6,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DorviVel;
 using DorviVel.AuthApi;
 using DorviVel.Model;
@@ -20,7 +21,7 @@ if (args.FirstOrDefault() == "track")
     foreach (var pair in args.Skip(1).Select(a => a.Split('=', 2))) update[pair[0]] = pair[1];
     var tracker = await SignarlRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr");
     tracker.NotifyCurrentAssetsToAllClients(update.ToObject<clsCommon>());
-    await System.Threading.Tasks.Task.Delay(1000);
+    await Task.Delay(1000);
     Console.WriteLine($"sent {update.ToString(Newtonsoft.Json.Formatting.None)}");
     return;
 }
