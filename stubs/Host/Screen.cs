@@ -52,6 +52,8 @@ namespace Host
 
         public MasterDetailPage Menu => (_app.MainPage.Navigation.ModalStack.LastOrDefault() ?? _app.MainPage) as MasterDetailPage;
 
+        private ListView MenuList => Menu == null ? null : ((Page)Menu.Master).LogicalChildrenOf().OfType<ListView>().First();
+
         // The elements that the page's XAML names, in the order it declares them.
         public static IEnumerable<KeyValuePair<string, Element>> Named(Page page) =>
             page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
@@ -65,8 +67,8 @@ namespace Host
         {
             var page = Visible;
             var text = new StringBuilder($"== {page.GetType().Name} {page.Title}\n");
-            if (Menu != null)
-                text.Append("menu: " + string.Join(" | ", Rows(((Page)Menu.Master).LogicalChildrenOf().OfType<ListView>().First())) + "\n");
+            if (MenuList != null)
+                text.Append("menu: " + string.Join(" | ", Rows(MenuList)) + "\n");
             if (page.ToolbarItems.Count > 0)
                 text.Append("toolbar: " + string.Join(" | ", page.ToolbarItems.Select(t => t.Text)) + "\n");
             foreach (var named in Named(page))
@@ -119,7 +121,7 @@ namespace Host
                     list.SelectedItem = items[index - 1];
                     return null;
                 case "menu":
-                    var menuList = Menu == null ? null : ((Page)Menu.Master).LogicalChildrenOf().OfType<ListView>().First();
+                    var menuList = MenuList;
                     var choice = menuList?.ItemsSource?.Cast<object>().FirstOrDefault(i => Text(i, menuList).StartsWith(argument, StringComparison.OrdinalIgnoreCase));
                     if (choice == null) return "no such menu item";
                     menuList.SelectedItem = choice;
