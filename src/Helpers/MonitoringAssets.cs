@@ -113,14 +113,14 @@ namespace DorviVel.Helpers
             var unitSpeed = "";
             if (speedUnit == "mph")
             {
-                var speed = Convert.ToDouble(speedInKm);
+                var speed = Convert.ToDouble(speedInKm, CultureInfo.InvariantCulture);
                 unitSpeed = (Math.Round(ConstantFactor*speed, 0)) + " " + speedUnit;
             }
             else
             {
                 // Any unit other than "mph" falls back to kilometres per hour, rounded to whole
                 // units.
-                unitSpeed = (Math.Round(Convert.ToDouble(speedInKm), 0)) + " " + "Kmh";
+                unitSpeed = (Math.Round(Convert.ToDouble(speedInKm, CultureInfo.InvariantCulture), 0)) + " " + "Kmh";
             }
 
             return unitSpeed;
@@ -131,7 +131,7 @@ namespace DorviVel.Helpers
             string distance;
             if (distanceUnit == "miles")
             {
-                distance = Math.Round(Convert.ToDouble(distanceInKm)*ConstantFactor) + " " + distanceUnit;
+                distance = Math.Round(Convert.ToDouble(distanceInKm, CultureInfo.InvariantCulture)*ConstantFactor) + " " + distanceUnit;
             }
             else
             {
@@ -153,7 +153,7 @@ namespace DorviVel.Helpers
             {
                 if (altitudeInMetres != "")
                 {
-                    var altitude = Convert.ToDouble(altitudeInMetres);
+                    var altitude = Convert.ToDouble(altitudeInMetres, CultureInfo.InvariantCulture);
                     // Metres to feet, rounded; 100 m gives "328 ft".
                     distance = (Math.Round(3.280839895*altitude)) + " ft";
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using DorviVel.Model;
@@ -151,8 +152,8 @@ namespace DorviVel.Views
 
                     var ivmData = vAssetList.Select(p => new ImeiGpsTime { Imei = p.vpkDeviceID, GpsTime = p.dGPSDateTime }).ToList();
                     this.ImeiGpsList = ivmData;
-                    UserDialogs.Instance.HideLoading();
                 }
+                UserDialogs.Instance.HideLoading();
             });
 
         }
@@ -174,10 +175,10 @@ namespace DorviVel.Views
             {
                 var vdata = vvalues[i];
 
-                DateTime now = DateTime.Now;
+                DateTime now = DateTime.UtcNow;
                 DateTime vAssetUpdateTime = CommonServices.DateHelper.ParseDate(vdata.GpsTime);
 
-                var vMinutes = (now - vAssetUpdateTime).Minutes;
+                var vMinutes = (now - vAssetUpdateTime).TotalMinutes;
 
 
 
@@ -222,7 +223,7 @@ namespace DorviVel.Views
             try
             {
 
-                string vSpeed = vNewData.VehicleSpeed.ToString();
+                string vSpeed = vNewData.VehicleSpeed.ToString(CultureInfo.InvariantCulture);
                 string vIgnition = vNewData.bIsIgnitionOn.ToString();
 
                 var vAssetsList = _assetsListItems.Where(x => x.vpkDeviceID == vNewData.Deviceid);
@@ -237,7 +238,7 @@ namespace DorviVel.Views
                     item.vLatitude = vNewData.Latitude;
                     item.vLongitude = vNewData.Longitude;
                     item.nAltitude = MonitorAssetsClass.ConvertMetresToFeet(uDistanceUnit, vNewData.nAltitude);
-                    item.vOdometer = MonitorAssetsClass.ConvertDistanceToMiles(uDistanceUnit, vNewData.Odometer.ToString());
+                    item.vOdometer = MonitorAssetsClass.ConvertDistanceToMiles(uDistanceUnit, vNewData.Odometer.ToString(CultureInfo.InvariantCulture));
                     item.vEventName = vNewData.EventName;
                     item.LastUpdate = vNewData.dGPSDateTime;
                     item.vHeading = vNewData.Heading.ToString();
@@ -300,7 +301,7 @@ namespace DorviVel.Views
 
                 SignalRAssetClient.OnMessageReceived += dataList =>
                 {
-                    UpdateCurrentAssets(dataList);
+                    Device.BeginInvokeOnMainThread(() => UpdateCurrentAssets(dataList));
                 };
 
 

@@ -38,9 +38,8 @@ namespace DorviVel.Views
 
         public async Task<string> GetDataSettings(string vUserValue)
         {
-            var settingsResults = MonitorServices.GetMobileSettings(vUserValue);
-            // GetMobileSettings finishes before this await; only the rest of the method continues
-            // asynchronously.
+            // The request runs off the main thread, so the page and its loading dialog stay live.
+            var settingsResults = await Task.Run(() => MonitorServices.GetMobileSettings(vUserValue));
             await Task.Yield();
             return settingsResults;
         }

@@ -66,7 +66,7 @@ namespace DorviVel.Views
                 txtEmailEntry.PlaceholderColor = Color.FromHex("#444759");
                 txtPasswordEntry.TextColor = Color.FromHex("#ffffff");
                 txtEmailEntry.TextColor = Color.FromHex("#ffffff");
-                txtEmailEntry.PlaceholderColor = Color.FromHex("#444759");
+                txtPasswordEntry.PlaceholderColor = Color.FromHex("#444759");
  
             }
         }
@@ -97,7 +97,7 @@ namespace DorviVel.Views
             }
 
             UserDialogs.Instance.ShowLoading("please wait...");
-            List<Asset> cAssets = AssetServices.GetAssets(LoginEmail, LoginPassword);
+            List<Asset> cAssets = await Task.Run(() => AssetServices.GetAssets(LoginEmail, LoginPassword));
             await Task.Delay(1000);
             UserDialogs.Instance.HideLoading();
             if (cAssets != null)

@@ -3,6 +3,7 @@ using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using DorviVel.CommonServices;
@@ -18,13 +19,9 @@ namespace DorviVel.Views
     {
         private readonly string[] _bundles = { "mobileAppArrowGreen.png", "mobileAppArrowgray.png", "mobileAppArrowOrange.png" };
 
-        /// <summary>
-        /// Latitude, Longitude, TextMessage, AssetImage and RotationValue are static, so a newer
-        /// MapPage overwrites the values an older one still on the stack reads.
-        /// </summary>
-        private static string _assetImage;
+        private string _assetImage;
         private string DeviceName;
-        private static string TextMessage;
+        private string TextMessage;
         private string DriverName;
         private string MDateTime;
         private string Speed;
@@ -34,10 +31,10 @@ namespace DorviVel.Views
         private string Odometer;
         private string Heading;
 
-        private static double Latitude;
-        private static double Longitude;
-        private static string AssetImage;
-        private static int RotationValue;
+        private double Latitude;
+        private double Longitude;
+        private string AssetImage;
+        private int RotationValue;
 
 
         private int ScrollValue;
@@ -72,8 +69,8 @@ namespace DorviVel.Views
             Odometer = odometer;
             Heading = heading;
 
-            Latitude = double.Parse(latitude);
-            Longitude = double.Parse(longitude);
+            Latitude = double.Parse(latitude, CultureInfo.InvariantCulture);
+            Longitude = double.Parse(longitude, CultureInfo.InvariantCulture);
             // Heading has to be an integer string for this and a float string for the pin
             // rotation; any other text throws.
             RotationValue = int.Parse(heading);
@@ -116,8 +113,8 @@ namespace DorviVel.Views
                 if (_deviceId != mapAccess.MDeviceId) return;
                 TextMessage = mapAccess.MTextMessage;
                 Heading = mapAccess.MHeading;
-                Longitude = double.Parse(mapAccess.MLongitude);
-                Latitude = double.Parse(mapAccess.MLatitude);
+                Longitude = double.Parse(mapAccess.MLongitude, CultureInfo.InvariantCulture);
+                Latitude = double.Parse(mapAccess.MLatitude, CultureInfo.InvariantCulture);
                 LastMessage = mapAccess.MLastMessage;
                 LastUpdate = mapAccess.MLastUpdate;
                 AssetImage = mapAccess.MAssetImage;
@@ -207,8 +204,8 @@ namespace DorviVel.Views
                     Odometer = odometer;
                     Heading = heading;
 
-                    Latitude = double.Parse(latitude);
-                    Longitude = double.Parse(longitude);
+                    Latitude = double.Parse(latitude, CultureInfo.InvariantCulture);
+                    Longitude = double.Parse(longitude, CultureInfo.InvariantCulture);
                     RotationValue = int.Parse(heading);
                     _deviceId = result1.vpkDeviceID;
                     UpdateUi();
@@ -262,9 +259,9 @@ namespace DorviVel.Views
                     Icon = BitmapDescriptorFactory.FromBundle(GetAssetImage(AssetImage)),
                     Rotation = float.Parse(Heading)
                 };
+                // The map is cleared first so each recenter tap keeps a single pin.
+                MvPmap.Pins.Clear();
                 MvPmap.Pins.Add(pinAssert);
-                // This adds a pin without clearing the old ones, so each recenter tap stacks
-                // another pin at the same spot.
                 MvPmap.MoveToRegion(MapSpan.FromCenterAndRadius(pinAssert.Position, Distance.FromMiles(1)), true);
             }
             catch (Exception ex)

@@ -75,7 +75,7 @@ namespace DorviVel.Views
         private async void PageSwitch()
         {
             // Any exception, including one from a settings file with fewer than ten fields, is
-            // caught below and ignored, and the welcome page stays open.
+            // caught below and toasted, and the welcome page stays open.
             try
             {
                 var files = new MonitorFiles();
@@ -166,8 +166,9 @@ namespace DorviVel.Views
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageHelperToast.MessageToast(ex.Message);
             }
         }
         #endregion

@@ -73,11 +73,14 @@ namespace DorviVel.Tests
             update.Heading = 270;
             update.TextMessage = "Leaving";
             update.dGPSDateTime = Now;
+            var changedOffTheMainThread = false;
+            TestPhone.Phone.Run(() => { Rows(listPage)[1].PropertyChanged += (sender, e) => changedOffTheMainThread |= TestPhone.Phone.IsInvokeRequired; });
             try
             {
                 Send(update);
 
                 TestPhone.WaitFor(() => screen.Find<Label>("txtSpeed").Text == "42 Kmh");
+                Assert.False(changedOffTheMainThread);
                 var rows = Rows(listPage);
                 Assert.Equal(new[] { "mobileAppArrowGreen", "just now", "Leaving", "48.9" }, new[] { rows[1].AssetImage, rows[1].dGPSDateTime, rows[1].vTextMessage, rows[1].vLatitude });
                 Assert.Equal("50 mph", rows[0].vVehicleSpeed);

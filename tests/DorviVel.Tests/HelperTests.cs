@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DorviVel.CommonServices;
 using DorviVel.Helpers;
 using DorviVel.Helpers.DistanceCalculation;
@@ -58,6 +59,22 @@ namespace DorviVel.Tests
             Assert.Equal("100 Kmh", MonitorAssetsClass.ConvertSpeedToMilesPerHour("knots", "99.6"));
             Assert.Equal("12.5 km", MonitorAssetsClass.ConvertDistanceToMiles("km", "12.5"));
             Assert.Equal("", MonitorAssetsClass.ConvertMetresToFeet("miles", ""));
+
+            // The server's decimal points on a phone that writes decimals with a comma
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new[] { "50 mph", "81 Kmh", "7457 miles", "116 ft" }, new[]
+                {
+                    MonitorAssetsClass.ConvertSpeedToMilesPerHour("mph", "80.5"), MonitorAssetsClass.ConvertSpeedToMilesPerHour("Kmh", "80.6"),
+                    MonitorAssetsClass.ConvertDistanceToMiles("miles", "12000.5"), MonitorAssetsClass.ConvertMetresToFeet("miles", "35.5")
+                });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

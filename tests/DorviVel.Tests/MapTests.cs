@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using DorviVel.Helpers.DistanceCalculation;
 using DorviVel.Views;
@@ -42,6 +43,7 @@ namespace DorviVel.Tests
         public void AssetMapShowsThePickedAssetAndRecentersAndTracks()
         {
             var screen = AssetsTests.SignIn();
+            var listPage = TestPhone.On(() => screen.Visible);
             TestPhone.Do(screen, "pick 1");
             TestPhone.WaitForPage<MapPage>(screen);
 
@@ -53,6 +55,19 @@ namespace DorviVel.Tests
             Assert.Equal(1609.344, Map(screen).VisibleRegion.Radius.Meters, 3);
 
             AssertTrackShowsPhoneAndAsset(screen);
+            // A second asset's map opened over this one, on a phone that writes decimals with a
+            // comma, shows its own place; this map keeps its own asset when the user comes back
+            TestPhone.On(() =>
+            {
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                ((ListView)Host.Screen.Named(listPage).Single(n => n.Key == "lstDataList").Value).SelectedItem = AssetsTests.Rows(listPage)[1];
+                CultureInfo.CurrentCulture = culture;
+                return true;
+            });
+            TestPhone.WaitFor(() => Label(screen, "txtAssetName") == "Truck 2");
+            Assert.Equal(48.8566, Assert.Single(Map(screen).Pins).Position.Latitude);
+            TestPhone.Do(screen, "back");
             TestPhone.Do(screen, "tap Recenter");
             TestPhone.WaitForPrinted("[toast] Showing current asset Location");
             Assert.Equal((51.5074, 1609.344), (Map(screen).VisibleRegion.Center.Latitude, Map(screen).VisibleRegion.Radius.Meters));
@@ -89,6 +104,7 @@ namespace DorviVel.Tests
             TestPhone.Do(screen, "type txtPasswordEntry empty123");
             TestPhone.Do(screen, "tap btnLogin");
             TestPhone.WaitForPage<AssetsViewPage>(screen);
+            TestPhone.WaitFor(() => TestPhone.Printed.LastIndexOf("[loading hidden]") > TestPhone.Printed.LastIndexOf("[loading] "));
             TestPhone.Do(screen, "menu MAP");
             TestPhone.WaitForPrinted("[alert] No Assets: The user account contains empty assets");
             Assert.Empty(Map(screen).Pins);

@@ -1,4 +1,8 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using DorviVel.Model;
 using DorviVel.Views;
 using Xamarin.Forms;
@@ -18,6 +22,24 @@ namespace DorviVel.Tests
                 Assert.Equal("fleet@example.com", screen.Find<Entry>("txtEmailEntry").Text);
                 return true;
             });
+        }
+
+        // With a server that takes the request and never answers, the tap returns at once and
+        // the page stays live behind its loading dialog
+        private static void AssertTapReturnsWhileTheServerIsSilent(Host.Screen screen, string button)
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            Environment.SetEnvironmentVariable("DORVIVEL_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+            try
+            {
+                Assert.True(Task.Run(() => TestPhone.Do(screen, "tap " + button)).Wait(5000));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DORVIVEL_SERVER_URL", TestPhone.Server.Url);
+                silent.Stop();
+            }
         }
 
         [Fact]
@@ -80,6 +102,7 @@ namespace DorviVel.Tests
             TestPhone.Do(screen, "type txtEmail nosettings@example.com");
             TestPhone.Do(screen, "tap BtnNext");
             TestPhone.WaitForPrinted("[toast] account settings for this user is not set");
+            AssertTapReturnsWhileTheServerIsSilent(screen, "BtnNext");
             Assert.IsType<LoginOne>(TestPhone.On(() => screen.Visible));
             Assert.Null(TestPhone.Profile);
 
@@ -90,6 +113,7 @@ namespace DorviVel.Tests
             TestPhone.Do(screen, "type txtPasswordEntry wrong");
             TestPhone.Do(screen, "tap btnLogin");
             TestPhone.WaitForPrinted("[toast] Invalid  login details!");
+            AssertTapReturnsWhileTheServerIsSilent(screen, "btnLogin");
             Assert.IsType<LoginPageTwo>(TestPhone.On(() => screen.Visible));
             Assert.Equal(TestPhone.FleetProfile("2"), TestPhone.Profile);
 

@@ -1,3 +1,4 @@
+using System;
 using DorviVel.Views;
 using Xunit;
 
@@ -14,6 +15,10 @@ namespace DorviVel.Tests
             TestPhone.Do(screen, "tap BtnNext");
 
             TestPhone.WaitForPrinted("[toast] please enter your email");
+
+            // A profile cut short says why no page opens
+            TestPhone.StartApp("logo,fleet@example.com");
+            TestPhone.WaitForPrinted("[toast] " + new IndexOutOfRangeException().Message);
         }
     }
 }
