@@ -8,7 +8,7 @@ using DorviVel.Model;
 using DorviVel.CommonServices;
 using DorviVel.Helpers;
 using Acr.UserDialogs;
-using DorviVel.SignarlRServices;
+using DorviVel.SignalRServices;
 using DorviVel.AuthApi;
 
 namespace DorviVel.Views
@@ -18,7 +18,7 @@ namespace DorviVel.Views
     /// </summary>
     public partial class AssetsViewPage : ContentPage
     {
-        public static SignarlRAssetClient SignalRAssetClient = new SignarlRAssetClient(MonitorServices.ServerUrl + "/signalr");
+        public static SignalRAssetClient SignalRAssetClient = new SignalRAssetClient(MonitorServices.ServerUrl + "/signalr");
 
        
 

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using DorviVel;
 using DorviVel.AuthApi;
 using DorviVel.Model;
-using DorviVel.SignarlRServices;
+using DorviVel.SignalRServices;
 using Host;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -19,7 +19,7 @@ if (args.FirstOrDefault() == "track")
 {
     var update = new JObject { ["dGPSDateTime"] = DateTime.UtcNow.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture) };
     foreach (var pair in args.Skip(1).Select(a => a.Split('=', 2))) update[pair[0]] = pair[1];
-    var tracker = await SignarlRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr");
+    var tracker = await SignalRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr");
     tracker.NotifyCurrentAssetsToAllClients(update.ToObject<clsCommon>());
     await Task.Delay(1000);
     Console.WriteLine($"sent {update.ToString(Newtonsoft.Json.Formatting.None)}");

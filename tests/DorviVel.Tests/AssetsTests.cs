@@ -5,7 +5,7 @@ using DorviVel.AuthApi;
 using DorviVel.CommonServices;
 using DorviVel.Helpers;
 using DorviVel.Model;
-using DorviVel.SignarlRServices;
+using DorviVel.SignalRServices;
 using DorviVel.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
@@ -40,7 +40,7 @@ namespace DorviVel.Tests
 
         private static void Send(clsCommon update)
         {
-            var tracker = SignarlRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr").Result;
+            var tracker = SignalRAssetClient.CreateAndStart(MonitorServices.ServerUrl + "/signalr").Result;
             tracker.NotifyCurrentAssetsToAllClients(update);
         }
 

@@ -5,9 +5,9 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 
-namespace DorviVel.SignarlRServices
+namespace DorviVel.SignalRServices
 {
-    public class SignarlRAssetClient : INotifyPropertyChanged
+    public class SignalRAssetClient : INotifyPropertyChanged
     {
         #region Declare Instances and Public Implements Code
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -19,7 +19,7 @@ namespace DorviVel.SignarlRServices
 
         #endregion
 
-        #region Declare Type Connection and SignarlR
+        #region Declare Type Connection and SignalR
         //Used For HubConnctin
         //The connection to the SignalRHub
         private HubConnection Connection;
@@ -41,7 +41,7 @@ namespace DorviVel.SignarlRServices
         
         //Constructor
         //With the url create an new HubConnection
-        public SignarlRAssetClient(string url)
+        public SignalRAssetClient(string url)
         {
             // The proxy and its handlers are set up in the constructor, before Start, because the
             // SignalR client does not allow creating hub proxies after the connection has started.
@@ -78,9 +78,9 @@ namespace DorviVel.SignarlRServices
         /// The client is returned only after Start has completed. If Start throws, the exception
         /// reaches the caller and no client is returned.
         /// </summary>
-        public static async Task<SignarlRAssetClient> CreateAndStart(string url)
+        public static async Task<SignalRAssetClient> CreateAndStart(string url)
         {
-            var client = new SignarlRAssetClient(url);
+            var client = new SignalRAssetClient(url);
             await client.Start();
             return client;
         }
