@@ -21,9 +21,9 @@ namespace DorviVel.CommonServices
         public AssetServices()
         {
             // Reads whatever GetAssets last stored; before any call both entries are null.
-            string[] vCrederntial = GetUserPassword();
-            vPass = vCrederntial[0];
-            vUser = vCrederntial[1];
+            string[] vCredential = GetUserPassword();
+            vPass = vCredential[0];
+            vUser = vCredential[1];
         }
 
         public static List<Client> GetClientList()

@@ -17,7 +17,7 @@ namespace DorviVel.Helpers
         /// Kilometres-to-miles factor, shared by speed and distance; for example 100 km/h becomes
         /// 62 mph after rounding.
         /// </summary>
-        private const double ConstantFactor = 0.621371;
+        private const double KilometresToMiles = 0.621371;
         /// <summary>
         /// totalTime is shown as the count for the "MoreThan" cases, but for MoreThanAMonth and
         /// MoreThanAYear it is taken as days back from now.
@@ -114,7 +114,7 @@ namespace DorviVel.Helpers
             if (speedUnit == "mph")
             {
                 var speed = Convert.ToDouble(speedInKm, CultureInfo.InvariantCulture);
-                unitSpeed = (Math.Round(ConstantFactor*speed, 0)) + " " + speedUnit;
+                unitSpeed = (Math.Round(KilometresToMiles*speed, 0)) + " " + speedUnit;
             }
             else
             {
@@ -131,7 +131,7 @@ namespace DorviVel.Helpers
             string distance;
             if (distanceUnit == "miles")
             {
-                distance = Math.Round(Convert.ToDouble(distanceInKm, CultureInfo.InvariantCulture)*ConstantFactor) + " " + distanceUnit;
+                distance = Math.Round(Convert.ToDouble(distanceInKm, CultureInfo.InvariantCulture)*KilometresToMiles) + " " + distanceUnit;
             }
             else
             {

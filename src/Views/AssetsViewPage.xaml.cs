@@ -97,10 +97,10 @@ namespace DorviVel.Views
         /// <returns>List<AssetClient></returns>
         public List<Asset> LoadServerData()
         {
-            string[] vUser = AssetServices.GetUserPassword();
-            string vPasswordData = vUser[0];
+            string[] vCredential = AssetServices.GetUserPassword();
+            string vPasswordData = vCredential[0];
          
-            List<Asset> vAssetList = AssetServices.GetAssets(vUser[1], vPasswordData);
+            List<Asset> vAssetList = AssetServices.GetAssets(vCredential[1], vPasswordData);
          
 
             // Get Deviceclient list

@@ -47,10 +47,10 @@ namespace DorviVel.Views
         //get my settings
         async void CallServiceOne()
         {
-            string vLogoValue = txtEmail.Text;
+            string vEmailValue = txtEmail.Text;
 
             // Only null or empty is rejected; whitespace is passed to the service.
-            if (string.IsNullOrEmpty(vLogoValue))
+            if (string.IsNullOrEmpty(vEmailValue))
             {
                 MessageHelperToast.MessageToast("please enter your email");
             }
@@ -62,7 +62,7 @@ namespace DorviVel.Views
                     {
                         //Settings Services
                         UserDialogs.Instance.ShowLoading("please wait...");
-                        var settingsJson = await GetDataSettings(vLogoValue);
+                        var settingsJson = await GetDataSettings(vEmailValue);
                         MobileAppSettings settingsResponse = JsonConvert.DeserializeObject<MobileAppSettings>(settingsJson);
                         UserDialogs.Instance.HideLoading();
 
@@ -75,10 +75,10 @@ namespace DorviVel.Views
 
                         // IndexOf returns -1 when there is no comma, so +1 gives 0 and the whole
                         // string is kept; "data:image/png;base64,AAAA" gives "AAAA".
-                        var cleanBase64String1 = settingsResponse.logo.Substring(settingsResponse.logo.IndexOf(',') + 1);
+                        var cleanBase64String = settingsResponse.logo.Substring(settingsResponse.logo.IndexOf(',') + 1);
                         // This sets the field directly, so no change is raised; Image builds its
                         // source from this value on first read and keeps it.
-                        imageBase64 = cleanBase64String1;
+                        imageBase64 = cleanBase64String;
                         var data = settingsResponse.setttings;
                         string mobileBgColor = "";
                         string mobileFontColor = "";
@@ -124,22 +124,22 @@ namespace DorviVel.Views
                         }
 
                         string start = "1";
-                        string savedUsername = vLogoValue;
+                        string savedUsername = vEmailValue;
                         string currentPass = "";
                         MobileColorStyles.BarBackgroundColor = mobileBarBackgroundColor;
                         MobileColorStyles.BarTextColor = mobileBarTextcolor;
 
                         // Ten comma-separated fields in this fixed order, with an empty password
                         // and start "1"; base64 has no commas, so the logo stays one field.
-                        string appendToFile = cleanBase64String1 + "," + savedUsername + "," + currentPass + "," + mobileBgColor + "," + mobileFontColor + "," + mobileBtnColor + "," + mobileLnkColor + "," + mobileBarBackgroundColor + "," + mobileBarTextcolor + "," + start;
-                        LoginPageTwo.stringImage = cleanBase64String1;
+                        string appendToFile = cleanBase64String + "," + savedUsername + "," + currentPass + "," + mobileBgColor + "," + mobileFontColor + "," + mobileBtnColor + "," + mobileLnkColor + "," + mobileBarBackgroundColor + "," + mobileBarTextcolor + "," + start;
+                        LoginPageTwo.stringImage = cleanBase64String;
 
                         //SAVE SETTINGS
                         MonitorFiles FileHandling = new MonitorFiles();
                         await FileHandling.CreateFile(appendToFile);
 
                         //load second page
-                        await Navigation.PushModalAsync(new NavigationPage(new LoginPageTwo(Image, vLogoValue, mobileBgColor, mobileFontColor, mobileBtnColor, mobileLnkColor, mobileBarBackgroundColor, mobileBarTextcolor))
+                        await Navigation.PushModalAsync(new NavigationPage(new LoginPageTwo(Image, vEmailValue, mobileBgColor, mobileFontColor, mobileBtnColor, mobileLnkColor, mobileBarBackgroundColor, mobileBarTextcolor))
                         {
                             BarBackgroundColor = Color.FromHex(mobileBarBackgroundColor),
                             BarTextColor = Color.FromHex(mobileBarTextcolor)

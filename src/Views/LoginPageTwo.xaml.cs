@@ -103,11 +103,11 @@ namespace DorviVel.Views
             if (cAssets != null)
             {
                 MonitorFiles vCreateFile = new MonitorFiles();
-                string StringId = "3";
+                string loginStage = "3";
                 string sPassEmail = LoginEmail + "," + LoginPassword;
                 AssetServices.vPassUser = (LoginPassword + "," + LoginEmail).Split(Convert.ToChar(","));
                 string vFileContents = stringImage + "," + sPassEmail + "," + _mobileBgColor + "," + _mobileFontColor + "," + _mobileBtnColor
-                    + "," + _mobileLinkButtonColor + "," + _mobileBarBackgroundColor + "," + _mobileBarTextColor + "," + StringId;
+                    + "," + _mobileLinkButtonColor + "," + _mobileBarBackgroundColor + "," + _mobileBarTextColor + "," + loginStage;
                 await vCreateFile.CreateFile(vFileContents);
 
 

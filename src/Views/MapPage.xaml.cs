@@ -82,7 +82,7 @@ namespace DorviVel.Views
             MvPmap.IsShowingUser = true;
 
             //populate Asset Information from asset veiw one click caller
-            OnMappAccessCall();
+            OnMapAccessCall();
             // This starts without being awaited, so the user's position fills in after the
             // constructor returns.
             WorkOnPosition();
@@ -128,7 +128,7 @@ namespace DorviVel.Views
             });
         }
 
-        private void OnMappAccessCall()
+        private void OnMapAccessCall()
         {
             // This subscribes to a new asset list page that is never shown, so updates reach this
             // map only if that instance raises OnMapAccessReceived.
@@ -157,7 +157,7 @@ namespace DorviVel.Views
         {
             InitializeComponent();
             //populate Asset Information from asset veiw one click caller
-            OnMappAccessCall();
+            OnMapAccessCall();
             FromSingleFirstAsset();
             WorkOnPosition();
             MvPmap.HasZoomEnabled = false;
@@ -168,28 +168,28 @@ namespace DorviVel.Views
         {
             try
             {
-                var passpass = AssetServices.GetUserPassword();
+                var credential = AssetServices.GetUserPassword();
                 // The user and password pair is passed in reversed order, index 1 first and index
                 // 0 second.
-                var empt = AssetServices.GetAssets(passpass[1], passpass[0]);
-                var result1 = empt.FirstOrDefault();
+                var assets = AssetServices.GetAssets(credential[1], credential[0]);
+                var firstAsset = assets.FirstOrDefault();
 
-                if (result1 != null)
+                if (firstAsset != null)
                 {
                     var assetImage1 =
-                        MonitorAssetsClass.GetImageIcon(result1.bIsIgnitionOn, result1.vVehicleSpeed);
-                    var deviceName1 = result1.deviceName;
-                    var textMessage1 = result1.vTextMessage;
-                    var driverName1 = result1.driverName;
-                    var dateTime = CustomMessages.GetTimerMessage(DateHelper.ParseDate(result1.dGPSDateTime));
-                    var speed = result1.vVehicleSpeed;
-                    var lastUpdate = result1.dGPSDateTime;
-                    var lastMessage = result1.vEventName;
-                    var altitude = result1.nAltitude;
-                    var odometer = result1.vOdometer;
-                    var latitude = result1.vLatitude;
-                    var longitude = result1.vLongitude;
-                    var heading = result1.vHeading;
+                        MonitorAssetsClass.GetImageIcon(firstAsset.bIsIgnitionOn, firstAsset.vVehicleSpeed);
+                    var deviceName1 = firstAsset.deviceName;
+                    var textMessage1 = firstAsset.vTextMessage;
+                    var driverName1 = firstAsset.driverName;
+                    var dateTime = CustomMessages.GetTimerMessage(DateHelper.ParseDate(firstAsset.dGPSDateTime));
+                    var speed = firstAsset.vVehicleSpeed;
+                    var lastUpdate = firstAsset.dGPSDateTime;
+                    var lastMessage = firstAsset.vEventName;
+                    var altitude = firstAsset.nAltitude;
+                    var odometer = firstAsset.vOdometer;
+                    var latitude = firstAsset.vLatitude;
+                    var longitude = firstAsset.vLongitude;
+                    var heading = firstAsset.vHeading;
 
                     _assetImage = assetImage1;
                     AssetImage = _assetImage;
@@ -207,7 +207,7 @@ namespace DorviVel.Views
                     Latitude = double.Parse(latitude, CultureInfo.InvariantCulture);
                     Longitude = double.Parse(longitude, CultureInfo.InvariantCulture);
                     RotationValue = int.Parse(heading);
-                    _deviceId = result1.vpkDeviceID;
+                    _deviceId = firstAsset.vpkDeviceID;
                     UpdateUi();
                     UpdateCurrentPin();
                 }
@@ -250,7 +250,7 @@ namespace DorviVel.Views
             try
             {
                 //added custom pins
-                var pinAssert = new Pin
+                var assetPin = new Pin
                 {
                     Type = PinType.Place,
                     Label = DeviceName,
@@ -261,8 +261,8 @@ namespace DorviVel.Views
                 };
                 // The map is cleared first so each recenter tap keeps a single pin.
                 MvPmap.Pins.Clear();
-                MvPmap.Pins.Add(pinAssert);
-                MvPmap.MoveToRegion(MapSpan.FromCenterAndRadius(pinAssert.Position, Distance.FromMiles(1)), true);
+                MvPmap.Pins.Add(assetPin);
+                MvPmap.MoveToRegion(MapSpan.FromCenterAndRadius(assetPin.Position, Distance.FromMiles(1)), true);
             }
             catch (Exception ex)
             {
@@ -274,7 +274,7 @@ namespace DorviVel.Views
         {
             // The map is cleared first so one moving asset keeps a single pin.
             MvPmap.Pins.Clear();
-            var pinAssert = new Pin
+            var assetPin = new Pin
             {
                 Type = PinType.Place,
                 Label = DeviceName,
@@ -283,10 +283,10 @@ namespace DorviVel.Views
                 Icon = BitmapDescriptorFactory.FromBundle(GetAssetImage(AssetImage)),
                 Rotation = float.Parse(Heading)
             };
-            MvPmap.Pins.Add(pinAssert);
+            MvPmap.Pins.Add(assetPin);
         }
 
-        private async void AutozoomMap1()
+        private async void AutozoomMapWithNewPosition()
         {
             try
             {

@@ -83,23 +83,23 @@ namespace DorviVel.Views
                 {
 
                     //Read Data
-                    string cFile = await files.LoadFile();                     
-                    string[] getFiles = cFile.Split(',');
+                    string profile = await files.LoadFile();                     
+                    string[] profileFields = profile.Split(',');
                     // The file is one comma-separated line. Field 9 holds the login stage "1", "2"
                     // or "3"; any other value opens no page.
-                    if (getFiles[9] == "3")
+                    if (profileFields[9] == "3")
                     {
                         // Fields 1 and 2 come from a comma split, so they contain no commas, and
                         // this always gives exactly two elements, e.g. "u","p" -> "u,p" ->
                         // ["u","p"].
-                        AssetServices.vPassUser = (getFiles[1] + "," + getFiles[2]).Split(',');
+                        AssetServices.vPassUser = (profileFields[1] + "," + profileFields[2]).Split(',');
                         // Fields 7 and 8 are colour strings that are later parsed with
                         // Color.FromHex.
-                        MobileColorStyles.BarBackgroundColor = getFiles[7];
-                        MobileColorStyles.BarTextColor = getFiles[8];
+                        MobileColorStyles.BarBackgroundColor = profileFields[7];
+                        MobileColorStyles.BarTextColor = profileFields[8];
 
                         //if account active have no cars, assets or devices avoid enter next page and remain in the same page
-                        if (AssetServices.GetAssets(getFiles[1], getFiles[2]).Count == 0)
+                        if (AssetServices.GetAssets(profileFields[1], profileFields[2]).Count == 0)
                         {
                             // The method returns before navigating, so an account without assets
                             // stays on the welcome page.
@@ -109,7 +109,7 @@ namespace DorviVel.Views
                         }
                         await this.Navigation.PushModalAsync(new MainPage());
                     }
-                    else if (getFiles[9] == "2")
+                    else if (profileFields[9] == "2")
                     {
                         string file = "";
                         string file1 = "";
@@ -120,14 +120,14 @@ namespace DorviVel.Views
                         string file7 = "";
                         string file8 = "";
 
-                        file = getFiles[0];
-                        file1 = getFiles[1];
-                        file3 = getFiles[3];
-                        file4 = getFiles[4];
-                        file5 = getFiles[5];
-                        file6 = getFiles[6];
-                        file7 = getFiles[7];
-                        file8 = getFiles[8];
+                        file = profileFields[0];
+                        file1 = profileFields[1];
+                        file3 = profileFields[3];
+                        file4 = profileFields[4];
+                        file5 = profileFields[5];
+                        file6 = profileFields[6];
+                        file7 = profileFields[7];
+                        file8 = profileFields[8];
 
                         LoginPageTwo.stringImage = file;
                         // This sets the field directly, so no change notification is raised. Image
@@ -146,7 +146,7 @@ namespace DorviVel.Views
                         UserDialogs.Instance.HideLoading();
                     }
 
-                    else if (getFiles[9] == "1")
+                    else if (profileFields[9] == "1")
                     {
                         await Navigation.PushModalAsync(new NavigationPage(new LoginOne())
                         {
