@@ -43,10 +43,9 @@ namespace DorviVel.CommonServices
             var result = MonitorServices.GetAssetDetails(vEmail, vPassword);
             var source = JsonConvert.DeserializeObject<RootObject>(result);
             var list = source.assets;
-            var vCompanyList = source.clients;
             // Replaces the shared client list on every call, so GetClientList returns the clients
             // of the most recent load.
-            VclientList = vCompanyList;
+            VclientList = source.clients;
 
             // Stores the password at index 0 and the user at index 1, the order the constructor
             // reads them back in.

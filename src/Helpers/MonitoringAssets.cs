@@ -213,9 +213,8 @@ namespace DorviVel.Helpers
                 }
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
             return fileString;
         }

@@ -98,13 +98,9 @@ namespace DorviVel.Views
         public List<Asset> LoadServerData()
         {
             string[] vCredential = AssetServices.GetUserPassword();
-            string vPasswordData = vCredential[0];
          
-            List<Asset> vAssetList = AssetServices.GetAssets(vCredential[1], vPasswordData);
+            List<Asset> vAssetList = AssetServices.GetAssets(vCredential[1], vCredential[0]);
          
-
-            // Get Deviceclient list
-            var vAssetClient = AssetServices.GetClientList();
 
            
                 lstDataList.IsVisible = true;
@@ -150,8 +146,7 @@ namespace DorviVel.Views
                     this.uLastAssetUpdateTime = item.dGPSDateTime;
 
 
-                    var ivmData = vAssetList.Select(p => new ImeiGpsTime { Imei = p.vpkDeviceID, GpsTime = p.dGPSDateTime }).ToList();
-                    this.ImeiGpsList = ivmData;
+                    this.ImeiGpsList = vAssetList.Select(p => new ImeiGpsTime { Imei = p.vpkDeviceID, GpsTime = p.dGPSDateTime }).ToList();
                 }
                 UserDialogs.Instance.HideLoading();
             });
@@ -280,9 +275,8 @@ namespace DorviVel.Views
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var serr = ex.Message;
             }
         }
 
@@ -306,9 +300,8 @@ namespace DorviVel.Views
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var sError = ex.Message;
             }
         }
 
@@ -328,18 +321,16 @@ namespace DorviVel.Views
 
                 if (e.SelectedItem is Asset asset)
                 {
-                    var vLastUpdate = asset.dGPSDateTime;
                     await this.Navigation.PushAsync(new MapPage(asset.AssetImage, asset.deviceName, asset.vTextMessage,
-                        asset.driverName, vLastUpdate, asset.vVehicleSpeed, asset.LastUpdate, asset.vEventName,
+                        asset.driverName, asset.dGPSDateTime, asset.vVehicleSpeed, asset.LastUpdate, asset.vEventName,
                         asset.nAltitude, asset.vOdometer, asset.vHeading, asset.vLatitude, asset.vLongitude,asset.vpkDeviceID));
                 }
 
                 ((ListView)sender).SelectedItem = null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await DisplayAlert("Failed to obtain asset location", "try again", "Ok");
-                var ss = ex.Message;
             }
 
 

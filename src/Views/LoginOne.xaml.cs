@@ -145,12 +145,11 @@ namespace DorviVel.Views
                             BarTextColor = Color.FromHex(mobileBarTextcolor)
                         });
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // Null JSON, missing settings, bad hex or a file error all end here with
                         // the same message; HideLoading is repeated because the failure may come
                         // before the earlier call.
-                        String Error = ex.Message;
                         MessageHelperToast.MessageToast("account settings for this user is not set");
                         UserDialogs.Instance.HideLoading();
                     }

@@ -105,14 +105,13 @@ namespace DorviVel.Views
                 MonitorFiles vCreateFile = new MonitorFiles();
                 string loginStage = "3";
                 string sPassEmail = LoginEmail + "," + LoginPassword;
-                AssetServices.vPassUser = (LoginPassword + "," + LoginEmail).Split(Convert.ToChar(","));
+                AssetServices.vPassUser = (LoginPassword + "," + LoginEmail).Split(',');
                 string vFileContents = stringImage + "," + sPassEmail + "," + _mobileBgColor + "," + _mobileFontColor + "," + _mobileBtnColor
                     + "," + _mobileLinkButtonColor + "," + _mobileBarBackgroundColor + "," + _mobileBarTextColor + "," + loginStage;
                 await vCreateFile.CreateFile(vFileContents);
 
 
-                MainPage objMainPage = new MainPage();
-                await Navigation.PushModalAsync(objMainPage);
+                await Navigation.PushModalAsync(new MainPage());
             }
             else
             {

@@ -171,42 +171,28 @@ namespace DorviVel.Views
                 var credential = AssetServices.GetUserPassword();
                 // The user and password pair is passed in reversed order, index 1 first and index
                 // 0 second.
-                var assets = AssetServices.GetAssets(credential[1], credential[0]);
-                var firstAsset = assets.FirstOrDefault();
+                var firstAsset = AssetServices.GetAssets(credential[1], credential[0]).FirstOrDefault();
 
                 if (firstAsset != null)
                 {
-                    var assetImage1 =
-                        MonitorAssetsClass.GetImageIcon(firstAsset.bIsIgnitionOn, firstAsset.vVehicleSpeed);
-                    var deviceName1 = firstAsset.deviceName;
-                    var textMessage1 = firstAsset.vTextMessage;
-                    var driverName1 = firstAsset.driverName;
                     var dateTime = CustomMessages.GetTimerMessage(DateHelper.ParseDate(firstAsset.dGPSDateTime));
-                    var speed = firstAsset.vVehicleSpeed;
-                    var lastUpdate = firstAsset.dGPSDateTime;
-                    var lastMessage = firstAsset.vEventName;
-                    var altitude = firstAsset.nAltitude;
-                    var odometer = firstAsset.vOdometer;
-                    var latitude = firstAsset.vLatitude;
-                    var longitude = firstAsset.vLongitude;
-                    var heading = firstAsset.vHeading;
 
-                    _assetImage = assetImage1;
+                    _assetImage = MonitorAssetsClass.GetImageIcon(firstAsset.bIsIgnitionOn, firstAsset.vVehicleSpeed);
                     AssetImage = _assetImage;
-                    DeviceName = deviceName1;
-                    TextMessage = textMessage1;
-                    DriverName = driverName1;
+                    DeviceName = firstAsset.deviceName;
+                    TextMessage = firstAsset.vTextMessage;
+                    DriverName = firstAsset.driverName;
                     MDateTime = dateTime;
-                    Speed = speed;
-                    LastUpdate = GetLastMessage(lastUpdate);
-                    LastMessage = lastMessage;
-                    Altitude = altitude;
-                    Odometer = odometer;
-                    Heading = heading;
+                    Speed = firstAsset.vVehicleSpeed;
+                    LastUpdate = GetLastMessage(firstAsset.dGPSDateTime);
+                    LastMessage = firstAsset.vEventName;
+                    Altitude = firstAsset.nAltitude;
+                    Odometer = firstAsset.vOdometer;
+                    Heading = firstAsset.vHeading;
 
-                    Latitude = double.Parse(latitude, CultureInfo.InvariantCulture);
-                    Longitude = double.Parse(longitude, CultureInfo.InvariantCulture);
-                    RotationValue = int.Parse(heading);
+                    Latitude = double.Parse(firstAsset.vLatitude, CultureInfo.InvariantCulture);
+                    Longitude = double.Parse(firstAsset.vLongitude, CultureInfo.InvariantCulture);
+                    RotationValue = int.Parse(firstAsset.vHeading);
                     _deviceId = firstAsset.vpkDeviceID;
                     UpdateUi();
                     UpdateCurrentPin();
@@ -218,9 +204,8 @@ namespace DorviVel.Views
                     DisplayAlert("No Assets", "The user account contains empty assets", "Ok");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var digit = ex.Message;
             }
         }
 
@@ -264,9 +249,8 @@ namespace DorviVel.Views
                 MvPmap.Pins.Add(assetPin);
                 MvPmap.MoveToRegion(MapSpan.FromCenterAndRadius(assetPin.Position, Distance.FromMiles(1)), true);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var digit = ex.Message;
             }
         }
 
@@ -340,9 +324,8 @@ namespace DorviVel.Views
                         new Position(centerLatitude, centerLongitude), Distance.FromKilometers(distancekilometers)), true);
                 MvPmap.IsShowingUser = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var dee = ex.Message;
                 MessageHelperToast.MessageToast("Error in retrieving user location,Check device location");
             }
         }
@@ -356,9 +339,8 @@ namespace DorviVel.Views
                 var position = await locator.GetPositionAsync(timeoutMilliseconds: 10000);
                 CurrentPosition = position;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var dsf = ex.Message;
                 if (Device.OS == TargetPlatform.Android)
                 {
                     await DisplayAlert("Notification", "Unable to get GPS Location,please enable location services",
@@ -418,9 +400,8 @@ namespace DorviVel.Views
                 MvPmap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(centerLatitude, centerLongitude), Distance.FromKilometers(distancekilometers)), true);
                 MvPmap.IsShowingUser = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var dee = ex.Message;
                 MessageHelperToast.MessageToast("Error in retrieving user location,Check device location");
             }
         }
@@ -433,13 +414,11 @@ namespace DorviVel.Views
             try
             {
                 var lastUpdateValue = DateHelper.ParseDate(lastMessagePass);
-                var tt = lastUpdateValue.ToLocalTime();
-                lastMessage = tt.ToString();
+                lastMessage = lastUpdateValue.ToLocalTime().ToString();
                 return lastMessage;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var deew = ex.Message;
                 return lastMessage;
             }
         }

@@ -111,37 +111,19 @@ namespace DorviVel.Views
                     }
                     else if (profileFields[9] == "2")
                     {
-                        string file = "";
-                        string file1 = "";
-                        string file3 = "";
-                        string file4 = "";
-                        string file5 = "";
-                        string file6 = "";
-                        string file7 = "";
-                        string file8 = "";
-
-                        file = profileFields[0];
-                        file1 = profileFields[1];
-                        file3 = profileFields[3];
-                        file4 = profileFields[4];
-                        file5 = profileFields[5];
-                        file6 = profileFields[6];
-                        file7 = profileFields[7];
-                        file8 = profileFields[8];
-
-                        LoginPageTwo.stringImage = file;
+                        LoginPageTwo.stringImage = profileFields[0];
                         // This sets the field directly, so no change notification is raised. Image
                         // picks up this value only if it has not been read before.
-                        this.imageBase64 = file;
-                        MobileColorStyles.BarBackgroundColor = file7;
-                        MobileColorStyles.BarTextColor = file8;                        
+                        this.imageBase64 = profileFields[0];
+                        MobileColorStyles.BarBackgroundColor = profileFields[7];
+                        MobileColorStyles.BarTextColor = profileFields[8];                        
                         // The loading dialog covers the push and is hidden once the modal push
                         // completes. Field 2 is not passed on.
                         UserDialogs.Instance.ShowLoading("please wait...");
-                        await this.Navigation.PushModalAsync(new NavigationPage(new LoginPageTwo(Image, file1, file3, file4, file5, file6, file7, file8))
+                        await this.Navigation.PushModalAsync(new NavigationPage(new LoginPageTwo(Image, profileFields[1], profileFields[3], profileFields[4], profileFields[5], profileFields[6], profileFields[7], profileFields[8]))
                         {
-                            BarBackgroundColor = Color.FromHex(file7),
-                            BarTextColor = Color.FromHex(file8)
+                            BarBackgroundColor = Color.FromHex(profileFields[7]),
+                            BarTextColor = Color.FromHex(profileFields[8])
                         });
                         UserDialogs.Instance.HideLoading();
                     }
